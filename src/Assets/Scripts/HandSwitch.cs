@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace Assets.Scripts
+{
+    /// <summary>
+    /// Moves the target under the chosen hand's controller, one unit forward of it.
+    /// </summary>
+    public class HandSwitch : MonoBehaviour
+    {
+        [SerializeField]
+        private GameObject leftController, rightController;
+
+        [SerializeField]
+        private GameObject target;
+
+        // Use this for initialization
+        void Start()
+        {
+
+        }
+
+        public void SetLefty()
+        {
+            target.transform.parent = leftController.transform;
+            target.transform.localPosition = new Vector3(0f, 0f, 1f);
+        }
+
+        public void SetRighty()
+        {
+            target.transform.parent = rightController.transform;
+            target.transform.localPosition = new Vector3(0f, 0f, 1f);
+        }
+    }
+}
