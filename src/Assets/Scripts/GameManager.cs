@@ -45,7 +45,7 @@ namespace Assets.Scripts
 
         private int landersPerWave;
 
-        private bool hasRestarted;
+        private static bool hasRestarted;
         
         [SerializeField]
         GameObject levelInterstitial;

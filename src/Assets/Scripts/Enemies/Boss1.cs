@@ -1,0 +1,22 @@
+using System;
+using Assets.Scripts.Utility;
+
+namespace Assets.Scripts.Enemies
+{
+    /// <summary>
+    /// The boss level's only enemy; it is never in GameManager's live enemies.
+    /// </summary>
+    public class Boss1 : Enemy
+    {
+        public event Action OnBossDestroyed;
+
+        protected override void Leave()
+        {
+            ObjectPool.instance.PoolObject(gameObject);
+            if (OnBossDestroyed != null)
+            {
+                OnBossDestroyed();
+            }
+        }
+    }
+}
