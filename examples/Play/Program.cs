@@ -9,8 +9,8 @@ using UnityEngine.SceneManagement;
 namespace Play
 {
     /// <summary>
-    /// Does the engine's part: loads "Master", then runs typed commands a line each and prints a
-    /// status line after each.
+    /// Does the engine's part: loads "Master", then runs typed commands a line each, with a status
+    /// line at the start and after each command.
     /// </summary>
     public static class Host
     {
@@ -18,6 +18,7 @@ namespace Play
         {
             Application.isEditor = args.Contains("--editor");
             Start();
+            Console.WriteLine(Status());
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -26,10 +27,12 @@ namespace Play
             }
         }
 
+        // The first frame loads "Master", whose Player asks for the title screen, loaded the next.
         public static void Start()
         {
             Scenes.Register();
             SceneManager.LoadSceneAsync("Master", LoadSceneMode.Additive);
+            Engine.Step();
             Engine.Step();
         }
 

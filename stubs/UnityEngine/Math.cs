@@ -37,8 +37,6 @@ namespace UnityEngine
             Vector3 d = target - current;
             return d.magnitude <= maxDistanceDelta ? target : current + d.normalized * maxDistanceDelta;
         }
-
-        public override string ToString() { return $"({x:0.0}, {y:0.0}, {z:0.0})"; }
     }
 
     public struct Quaternion

@@ -134,6 +134,10 @@ public class GameTests
         Run("wait 10");
         Assert.True(Shown("NoMoreHealth") && !Shown("NoMoreCrates"));
         Assert.Equal(1, Plays("GameOver"));
+        // Once the game is lost the fighter stops.
+        Vector3 position = Host.Live("Fighter")[0].transform.position;
+        Run("wait 1");
+        Assert.Equal(position, Host.Live("Fighter")[0].transform.position);
     }
 
     [Fact]
@@ -161,7 +165,7 @@ public class GameTests
         NextLevel();
         Run("wait 3");
         Assert.Equal((1, 0, 0), (Count("Boss1"), Count("Lander"), Count("Fighter")));
-        Run("Space", "wait 1.5");
+        Run("aim Boss1", "LeftControl", "LeftControl", "LeftControl", "LeftControl", "LeftControl", "wait 0.1");
         Assert.Equal(0, Count("Boss1"));
         Assert.True(Shown("LevelInterstitial"));
     }
@@ -244,11 +248,10 @@ public class GameTests
         StartGame();
         // Past level 4 the rows cycle with a random variant.
         Assert.Contains(MusicController.Current.SelectLevelTrack(false, 7), new[] { "VecWars_Stage1_Wave3_Full", "VecWars_Stage2_Wave3_Full", "VecWars_Stage3_Wave1_Full" });
-        // A crate out of health is lost once; level 5 refills the field with reset crates.
+        // Level 5 refills the field with reset crates.
         HealthTracker crate = Host.Live("Crate")[0].GetComponent<HealthTracker>();
         crate.ApplyDamage(1);
-        crate.ApplyDamage(1);
-        Assert.Equal((7, 1), (GameManager.Instance.LiveCrateCount, Plays("CrateLost")));
+        Assert.Equal(7, GameManager.Instance.LiveCrateCount);
         for (int i = 0; i < 4; i++)
         {
             NextLevel();
@@ -258,5 +261,9 @@ public class GameTests
         // With every crate taken there is none to target.
         Host.Live("Crate").ToList().ForEach(c => c.GetComponent<Crate>().targetedLander = c);
         Assert.Null(GameManager.Instance.GetUntargetedCrate());
+        // Out of health is reported once.
+        Player.Instance.Health.ApplyDamage(3);
+        Player.Instance.Health.ApplyDamage(1);
+        Assert.Equal(1, Plays("GameOver"));
     }
 }
