@@ -116,7 +116,7 @@ namespace Sound
             new string[] {
                 "VecWars_Stage1_Wave3_Full",
                 "VecWars_Stage2_Wave3_Full",
-                "VecWars_Stage3_Wave1_Full"
+                "VecWars_Stage3_Wave3_Full"
             },
             new string[] {
                 "VecWars_Stage1_BossWave_Full",

@@ -168,6 +168,15 @@ public class GameTests
         Run("aim Boss1", "LeftControl", "LeftControl", "LeftControl", "LeftControl", "LeftControl", "wait 0.1");
         Assert.Equal(0, Count("Boss1"));
         Assert.True(Shown("LevelInterstitial"));
+        // The pooled boss of level 8 ends it once: the track fades out before the stinger.
+        Run("LeftControl");
+        NextLevel();
+        NextLevel();
+        NextLevel();
+        Run("wait 3", "aim Boss1", "LeftControl", "LeftControl", "LeftControl", "LeftControl", "LeftControl");
+        Assert.NotEqual("Wave_Victory_Stinger", Track);
+        Run("wait 1");
+        Assert.Equal("Wave_Victory_Stinger", Track);
     }
 
     [Fact]
@@ -247,7 +256,7 @@ public class GameTests
         Application.isEditor = true;
         StartGame();
         // Past level 4 the rows cycle with a random variant.
-        Assert.Contains(MusicController.Current.SelectLevelTrack(false, 7), new[] { "VecWars_Stage1_Wave3_Full", "VecWars_Stage2_Wave3_Full", "VecWars_Stage3_Wave1_Full" });
+        Assert.Contains(MusicController.Current.SelectLevelTrack(false, 7), new[] { "VecWars_Stage1_Wave3_Full", "VecWars_Stage2_Wave3_Full", "VecWars_Stage3_Wave3_Full" });
         // Level 5 refills the field with reset crates.
         HealthTracker crate = Host.Live("Crate")[0].GetComponent<HealthTracker>();
         crate.ApplyDamage(1);

@@ -327,8 +327,7 @@ namespace Assets.Scripts
         {
             bossLevel = true;
             GameObject g = ObjectPool.instance.GetObjectForType("Boss1", false);
-            // Handler is added each boss spawn; a pooled boss reused later keeps earlier
-            // subscriptions.
+            // Handler is added each boss spawn; the boss drops it when it leaves.
             g.GetComponent<Boss1>().OnBossDestroyed += OnBossDestroyed;
         }
     }

@@ -17,6 +17,8 @@ namespace Assets.Scripts.Enemies
             {
                 OnBossDestroyed();
             }
+            // Handlers are added each spawn, so the pooled boss starts its next spawn with none.
+            OnBossDestroyed = null;
         }
     }
 }
