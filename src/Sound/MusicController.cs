@@ -1,4 +1,4 @@
-using g = UnityEngine;
+using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
@@ -12,7 +12,7 @@ namespace Sound
     [Serializable]
     public class TrackData
     {
-        public g.AudioClip clip;
+        public AudioClip clip;
         public bool shouldLoop;
         public float delay;
         public float pitch = 1f;
@@ -22,14 +22,14 @@ namespace Sound
     /// <summary>
     /// Scene-persistent music player; the first instance wins and later ones destroy themselves.
     /// </summary>
-    public class MusicController : g.MonoBehaviour
+    public class MusicController : MonoBehaviour
     {
         public static MusicController Current { get; private set; }
-        public g.AudioSource audioSource;
+        public AudioSource audioSource;
         public List<TrackData> tracks;
 
-        [g.SerializeField]
-        g.Animator _animator;
+        [SerializeField]
+        Animator _animator;
 
         /// <summary>
         /// Values are passed to the animator's "pitch" integer, so their order must match its
@@ -57,8 +57,8 @@ namespace Sound
             set
             {
                 _playMusic = value;
-                g.PlayerPrefs.SetInt(_musicPrefName, (value ? 1 : 0));
-                g.PlayerPrefs.Save();
+                PlayerPrefs.SetInt(_musicPrefName, (value ? 1 : 0));
+                PlayerPrefs.Save();
                 if (OnMusicActiveUpdate != null)
                 {
                     OnMusicActiveUpdate(value);
@@ -87,9 +87,9 @@ namespace Sound
 
         void SetFromPlayerPrefs()
         {
-            if (g.PlayerPrefs.HasKey(_musicPrefName))
+            if (PlayerPrefs.HasKey(_musicPrefName))
             {
-                _playMusic = g.PlayerPrefs.GetInt(_musicPrefName) > 0;
+                _playMusic = PlayerPrefs.GetInt(_musicPrefName) > 0;
             }
             else
             {
@@ -159,7 +159,7 @@ namespace Sound
             }
             int trackForIndex = (level - 1) % 4;
             string[] trackOptions = waveTracks[trackForIndex];
-            return trackOptions[g.Random.Range(0, trackOptions.Length)];
+            return trackOptions[UnityEngine.Random.Range(0, trackOptions.Length)];
         }
 
         public void SlideCurrentTrackPitch(Pitch pitch, bool slideInstantly = false)
@@ -200,7 +200,7 @@ namespace Sound
                 // s.
                 float fadeOutDuration = CurrentPitch == Pitch.Full ? _wholeSlideDuration : _halfSlideDuration;
                 SlideCurrentTrackPitch(Pitch.Zero);
-                yield return new g.WaitForSeconds(fadeOutDuration);
+                yield return new WaitForSeconds(fadeOutDuration);
             }
 
             SwapInQueuedTrack();

@@ -1,11 +1,11 @@
-using g = UnityEngine;
+using UnityEngine;
 
 namespace Sound
 {
     /// <summary>
     /// Has no members in this file.
     /// </summary>
-    public class PitchSlider : g.MonoBehaviour
+    public class PitchSlider : MonoBehaviour
     {
     }
 }
