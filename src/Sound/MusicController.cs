@@ -157,8 +157,8 @@ namespace Sound
             {
                 return waveTracks[level - 1][0];
             }
-            int trackForIndex = (level - 1) % 4;
-            string[] trackOptions = waveTracks[trackForIndex];
+            int row = (level - 1) % 4;
+            string[] trackOptions = waveTracks[row];
             return trackOptions[UnityEngine.Random.Range(0, trackOptions.Length)];
         }
 

@@ -6,13 +6,13 @@ namespace Assets.Scripts
     {
         private LineGroup lineGroup;
         private float time = 0.0f;
-        private Color pubColor;
+        private Color baseColor;
 
         // Use this for initialization
         void Start()
         {
             lineGroup = GetComponent<LineGroup>();
-            pubColor = lineGroup.initialColor;
+            baseColor = lineGroup.initialColor;
         }
 
         // Update is called once per frame
@@ -22,7 +22,7 @@ namespace Assets.Scripts
             // back.
             time += Time.deltaTime;
             time = time % 1;
-            lineGroup.LineColor = new Color(pubColor.r, pubColor.g, pubColor.b, 1 - time);
+            lineGroup.LineColor = new Color(baseColor.r, baseColor.g, baseColor.b, 1 - time);
         }
     }
 }

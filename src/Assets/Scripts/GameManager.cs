@@ -197,11 +197,11 @@ namespace Assets.Scripts
         private void SpawnLanderWave()
         {
             // The last group may be smaller than landersPerWave.
-            int lpw = Mathf.Min(landersPerWave, landersLeftToSpawn);
+            int landersInWave = Mathf.Min(landersPerWave, landersLeftToSpawn);
 
             float currAngle = UnityEngine.Random.Range(-Mathf.PI, Mathf.PI);
 
-            for (int i = 0; i < lpw; i++)
+            for (int i = 0; i < landersInWave; i++)
             {
                 GameObject g = ObjectPool.instance.GetObjectForType("Lander", false);
                 liveEnemies.Add(g);
@@ -215,7 +215,7 @@ namespace Assets.Scripts
                 g.GetComponent<Lander>().OnSpawn();
             }
 
-            landersLeftToSpawn -= lpw;
+            landersLeftToSpawn -= landersInWave;
             timeToNextLanderSpawn = UnityEngine.Random.Range(5f, 10f);
         }
 
@@ -255,9 +255,9 @@ namespace Assets.Scripts
         {
             float angle = UnityEngine.Random.Range(-Mathf.PI, Mathf.PI);
             float distance = UnityEngine.Random.Range(MIN_CRATE_DISTANCE, MAX_CRATE_DISTANCE);
-            Vector3 tourDestCrate = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * distance;
-            tourDestCrate.y = CRATE_ALTITUDE;
-            return tourDestCrate;
+            Vector3 destCrate = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * distance;
+            destCrate.y = CRATE_ALTITUDE;
+            return destCrate;
         }
 
         private bool IsTooCloseToCrate(Vector3 position)

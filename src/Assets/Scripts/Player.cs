@@ -208,10 +208,10 @@ namespace Assets.Scripts
 
         void ShowShield()
         {
-            GameObject shield = ObjectPool.instance.GetObjectForType("ShieldHitOMG", false);
-            shield.transform.position = gameObject.transform.position;
-            shield.GetComponent<ParticleSystem>().Play();
-            shield.GetComponent<AudioSource>().Play();
+            GameObject shieldHit = ObjectPool.instance.GetObjectForType("ShieldHitOMG", false);
+            shieldHit.transform.position = gameObject.transform.position;
+            shieldHit.GetComponent<ParticleSystem>().Play();
+            shieldHit.GetComponent<AudioSource>().Play();
         }
 
         void NewShieldValue()
