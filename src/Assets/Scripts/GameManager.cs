@@ -222,7 +222,7 @@ namespace Assets.Scripts
         private void SpawnFighter()
         {
             GameObject g = ObjectPool.instance.GetObjectForType("Fighter", false);
-            g.transform.position = default(Vector3);
+            g.transform.position = Vector3.zero;
             timeToNextFighterSpawn = UnityEngine.Random.Range(3f, 5f);
             liveEnemies.Add(g);
             fightersLeftToSpawn--;

@@ -22,13 +22,13 @@ namespace Assets.Scripts
         public void SetLefty()
         {
             target.transform.parent = leftController.transform;
-            target.transform.localPosition = new Vector3(0f, 0f, 1f);
+            target.transform.localPosition = Vector3.forward;
         }
 
         public void SetRighty()
         {
             target.transform.parent = rightController.transform;
-            target.transform.localPosition = new Vector3(0f, 0f, 1f);
+            target.transform.localPosition = Vector3.forward;
         }
     }
 }

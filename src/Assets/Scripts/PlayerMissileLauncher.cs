@@ -90,7 +90,7 @@ namespace Assets.Scripts
             {
                 return;
             }
-            _missile = (PlayerMissile)Instantiate(missilePrefab, spawnLocation.position, Quaternion.identity);
+            _missile = Instantiate(missilePrefab, spawnLocation.position, Quaternion.identity);
             MissilesLeft--;
         }
 
